@@ -1,0 +1,40 @@
+using System.Text.RegularExpressions;
+using BriraTra.Swip.Swan.Domain;
+namespace BriraTra.Swip.Swan.Project;
+internal class SwanProjectBoundParameters : SwanProjectFileItem
+{
+    public SwanProjectBoundParameters(string line)
+        : base(line)
+    {
+        Regex r = new Regex("'.*?'");
+        var rr = r.Matches(line)[0].Value.Replace("'", string.Empty);
+        FileNameOriginal = new FileInfo(rr).Name;
+        FileNameUpdated = FileNameOriginal;
+    }
+
+    public SwanProjectBoundParameters(string originalLine, string fileNameOriginal, string fileNameUpdated)
+        : base(FormatLine(originalLine, fileNameOriginal, fileNameUpdated))
+    {
+        OriginalLine = originalLine;
+    }
+
+    public string FileNameOriginal { get; set; }
+    public string FileNameUpdated { get; set; }
+
+    public override string[] GetContent()
+    {
+        string input = Parser.Content;
+        Regex r = new Regex("'.*?'");
+        var rr = r.Matches(OriginalLine)[0].Value.Replace("'", string.Empty);
+        input = OriginalLine.Replace(rr, FileNameUpdated);
+
+        return new[] { input };
+    }
+
+    protected override void RegisterParameters()
+    {
+    }
+
+    private static string FormatLine(string originalLine, string fileNameOriginal, string fileNameUpdated) =>
+        originalLine.Replace(fileNameOriginal, fileNameUpdated);
+}
