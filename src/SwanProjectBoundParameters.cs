@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using BriraTra.Swip.Swan.Domain;
 namespace BriraTra.Swip.Swan.Project;
 internal class SwanProjectBoundParameters : SwanProjectFileItem
 {

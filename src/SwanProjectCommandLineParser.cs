@@ -1,5 +1,4 @@
 using System.Globalization;
-using BriraTra.Swip.Swan.Domain;
 namespace BriraTra.Swip.Swan.Project;
 internal class SwanProjectCommandLineParser
 {
@@ -17,7 +16,7 @@ internal class SwanProjectCommandLineParser
 
     public SwanProjectCommandLineParser AddParameter<T>(string name)
     {
-        var parameter = new SwanProjectParameterValue<T>(name);
+        var parameter = new SwanProjectParameterValue2<T>(name);
         parameters.Add(key: name, value: parameter);
 
         if (typeof(T).IsEnum)
@@ -45,15 +44,15 @@ internal class SwanProjectCommandLineParser
             }
 
             object convertedValue = null;
-            if (parameter is SwanProjectParameterValue<double?>)
+            if (parameter is SwanProjectParameterValue2<double?>)
             {
                 convertedValue = double.Parse(fields[1], CultureInfo.InvariantCulture);
             }
-            else if (parameter is SwanProjectParameterValue<int?>)
+            else if (parameter is SwanProjectParameterValue2<int?>)
             {
                 convertedValue = int.Parse(fields[1], CultureInfo.InvariantCulture);
             }
-            else if (parameter is SwanProjectParameterValue<string>)
+            else if (parameter is SwanProjectParameterValue2<string>)
             {
                 convertedValue = fields[1];
             }
@@ -69,7 +68,7 @@ internal class SwanProjectCommandLineParser
 
     public SwanProjectCommandLineParser AddParameterFollowedByValue<T>(string name)
     {
-        var parameter = new SwanProjectParameterValue<T>(name);
+        SwanProjectParameterValue parameter = new SwanProjectParameterValue2<T>(name);
         parameters.Add(key: name, value: parameter);
 
         var target = parameter.Name;

@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using BriraTra.Swip.Swan.Domain;
 namespace BriraTra.Swip.Swan.Project;
 internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
 {
@@ -20,13 +19,13 @@ internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
     public SwanGridSpectralOption SpectralOption => GridParser.GetParameter<SwanGridSpectralOption>();
     public double? LatitudeGeoLocProblemCoordSys
     {
-        get => GridParser.GetParameter<double?>(name: "XPC");
-        set => GridParser.SetParameter(name: "XPC", value: value);
+        get => GridParser.GetParameter<double?>(name: "YPC");
+        set => GridParser.SetParameter(name: "YPC", value: value);
     }
     public double? LongitudeGeoLocProblemCoordSys
     {
-        get => GridParser.GetParameter<double?>(name: "YPC");
-        set => GridParser.SetParameter(name: "YPC", value: value);
+        get => GridParser.GetParameter<double?>(name: "XPC");
+        set => GridParser.SetParameter(name: "XPC", value: value);
     }
     public double? AxisGeoLocProblemCoordSys
     {
@@ -35,13 +34,13 @@ internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
     }
     public double? LongitudeLength
     {
-        get => GridParser.GetParameter<double?>(name: "YLENC");
-        set => GridParser.SetParameter(name: "YLENC", value: value);
+        get => GridParser.GetParameter<double?>(name: "XLENC");
+        set => GridParser.SetParameter(name: "XLENC", value: value);
     }
     public double? LatitudeLength
     {
-        get => GridParser.GetParameter<double?>(name: "XLENC");
-        set => GridParser.SetParameter(name: "XLENC", value: value);
+        get => GridParser.GetParameter<double?>(name: "YLENC");
+        set => GridParser.SetParameter(name: "YLENC", value: value);
     }
     public int? LongitudeMeshes
     {
@@ -136,7 +135,7 @@ internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
     }
     public SwanReadGridTypes ReadType => Parser.GetParameter<SwanReadGridTypes>();
 
-    public override string[] GetContent() => new[] { GridParser.Content, Parser.Content };
+    public override string[] GetContent() => ComputeType == SwanGridComputeType.REG ? new[] { GridParser.Content } : new[] { GridParser.Content, Parser.Content };
 
     protected override void RegisterParameters()
     {

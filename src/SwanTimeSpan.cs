@@ -1,4 +1,3 @@
-using BriraTra.Swip.Swan.Domain;
 namespace BriraTra.Swip.Swan.Project;
 internal class SwanTimeSpan
 {

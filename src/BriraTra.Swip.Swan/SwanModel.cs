@@ -10,15 +10,15 @@ using System.Threading.Tasks;
 
 using Microsoft.Extensions.Logging;
 
-using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration;
-using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx;
-using FendaVia.Influx.Configuration;
-using FendaVia.Influx.Entities;
-using FendaVia.Influx.Execution;
+using OndeoSystems.Em2s;
+using OndeoSystems.Em2s.Configuration;
+using OndeoSystems.Em2s.TimeSeries;
+using OndeoSystems.Influx;
+using OndeoSystems.Influx.Configuration;
+using OndeoSystems.Influx.Entities;
+using OndeoSystems.Influx.Execution;
 
-using Lordetro.Em2s.Configuration.Services;
+using Suez.Em2s.Configuration.Services;
 
 using BriraTra.Swip.Swan.Configuration;
 using BriraTra.Swip.Swan.Entities;

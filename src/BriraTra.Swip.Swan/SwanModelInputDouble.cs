@@ -2,9 +2,9 @@ namespace BriraTra.Swip.Swan;
 
 using System.Runtime.Serialization;
 
-using FendaVia.Em2s;
-using FendaVia.Em2s.TimeSeries;
-using FendaVia.Influx.Entities;
+using OndeoSystems.Em2s;
+using OndeoSystems.Em2s.TimeSeries;
+using OndeoSystems.Influx.Entities;
 
 /// <summary>
 /// A time series input that can be created either from a grid or directly from data point.

@@ -3,8 +3,8 @@ namespace BriraTra.Swip.Swan;
 using System;
 using System.Runtime.Serialization;
 
-using FendaVia.Em2s;
-using FendaVia.Em2s.Configuration;
+using OndeoSystems.Em2s;
+using OndeoSystems.Em2s.Configuration;
 
 /// <summary>
 /// SWAN output point.

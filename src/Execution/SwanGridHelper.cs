@@ -1,7 +1,7 @@
 using System.Globalization;
 using BriraTra.Swip.Swan.Project;
-using FendaVia.Em2s;
-using FendaVia.Influx.Spatial;
+using OndeoSystems.Em2s;
+using OndeoSystems.Influx.Spatial;
 
 namespace BriraTra.Swip.Swan.Execution;
 
@@ -40,8 +40,8 @@ internal static class SwanGridHelper
 
         swanGrid.Cells = new SwanCell[(longitudeCount - 1) * (latitudeCount - 1)];
 
-        int deltaLongitude = computeGrid.LongitudeMeshes.Value;
-        int deltaLatitude = computeGrid.LatitudeMeshes.Value;
+        double deltaLongitude = computeGrid.LongitudeLength!.Value / computeGrid.LongitudeMeshes.Value;
+        double deltaLatitude = computeGrid.LatitudeLength!.Value / computeGrid.LatitudeMeshes.Value;
 
         double longitude = computeGrid.LongitudeGeoLocProblemCoordSys!.Value;
         double latitude = computeGrid.LatitudeGeoLocProblemCoordSys!.Value; ;

@@ -1,5 +1,5 @@
-using FendaVia.Em2s;
-using FendaVia.Influx.Spatial;
+using OndeoSystems.Em2s;
+using OndeoSystems.Influx.Spatial;
 
 namespace BriraTra.Swip.Swan.Execution;
 

@@ -1,9 +1,9 @@
 using System.Text;
-using FendaVia.Influx;
-using FendaVia.Influx.Execution;
+using OndeoSystems.Influx;
+using OndeoSystems.Influx.Execution;
 using System.IO;
 using System.Xml.Linq;
-using FendaVia.Em2s;
+using OndeoSystems.Em2s;
 
 namespace BriraTra.Swip.Swan.Execution;
 

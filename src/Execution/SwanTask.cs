@@ -1,8 +1,8 @@
-using FendaVia.Em2s;
-using FendaVia.Influx;
-using FendaVia.Influx.Entities;
-using FendaVia.Influx.Execution;
-using FendaVia.Influx.Execution.TasksManagement;
+using OndeoSystems.Em2s;
+using OndeoSystems.Influx;
+using OndeoSystems.Influx.Entities;
+using OndeoSystems.Influx.Execution;
+using OndeoSystems.Influx.Execution.TasksManagement;
 using BriraTra.Swip.Swan.Project;
 
 namespace BriraTra.Swip.Swan.Execution

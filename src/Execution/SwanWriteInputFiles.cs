@@ -1,4 +1,4 @@
-using FendaVia.Em2s;
+using OndeoSystems.Em2s;
 using BriraTra.Swip.Swan.Project;
 
 namespace BriraTra.Swip.Swan.Execution;

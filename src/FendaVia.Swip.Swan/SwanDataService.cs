@@ -1,7 +1,7 @@
 namespace BriraTra.Swip.Swan
 {
-    using FendaVia.Em2s.TimeSeries;
-    using FendaVia.Influx.Entities;
+    using OndeoSystems.Em2s.TimeSeries;
+    using OndeoSystems.Influx.Entities;
     using BriraTra.Swip.Swan.Entities;
     using System;
 

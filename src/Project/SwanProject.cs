@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using FendaVia.Influx;
+using OndeoSystems.Influx;
 
 namespace BriraTra.Swip.Swan.Project;
 

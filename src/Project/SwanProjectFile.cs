@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Text;
 
-using Lordetro.Swip.Swan.Utility;
 
 namespace BriraTra.Swip.Swan.Project;
 
@@ -286,8 +285,8 @@ internal class SwanProjectFile
         this.RegisterProcessor("MODE", (line) =>
         {
             string[] parts = line.Split(' ');
-            this.ModeRunType = parts[1].Equals("STAT", StringComparison.InvariantCultureIgnoreCase) ? SwanRunTypes.Stationary : SwanRunTypes.NonStationary;
-            this.ModeRunDimension = parts[2].Equals("TWOD", StringComparison.InvariantCultureIgnoreCase) ? SwanDimentionalTypes.TwoD : SwanDimentionalTypes.OneD;
+            this.ModeRunType = parts[1].Equals("STAT", StringComparison.InvariantCultureIgnoreCase) ? SwanRunTypes.Stationary : SwanRunTypes.NONSTAT;
+            this.ModeRunDimension = parts[2].Equals("TWOD", StringComparison.InvariantCultureIgnoreCase) ? SwanDimentionalTypes.TwoDim : SwanDimentionalTypes.OneDim;
             return new SwanProjectFileItemComment(line);
         });
 

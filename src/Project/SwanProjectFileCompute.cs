@@ -1,4 +1,3 @@
-using Lordetro.Swip.Swan.Utility;
 
 namespace BriraTra.Swip.Swan.Project;
 

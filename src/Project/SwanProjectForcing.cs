@@ -2,8 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
-using FendaVia.Em2s;
-using FendaVia.Influx.Spatial;
+using OndeoSystems.Em2s;
+using OndeoSystems.Influx.Spatial;
 
 namespace BriraTra.Swip.Swan.Project;
 

@@ -1,8 +1,8 @@
 namespace BriraTra.Swip.Swan.Configuration
 {
-    using FendaVia.Em2s;
-    using FendaVia.Influx;
-    using FendaVia.Influx.Configuration;
+    using OndeoSystems.Em2s;
+    using OndeoSystems.Influx;
+    using OndeoSystems.Influx.Configuration;
     using BriraTra.Swip.Swan.Project;
     using System;
     using System.Collections.Generic;

@@ -179,6 +179,12 @@ namespace BriraTra.Swip.Swan {
             }
         }
         
+        internal static string OutputType {
+            get {
+                return ResourceManager.GetString("OutputType", resourceCulture);
+            }
+        }
+        
         internal static string PeriodEnergySpectrum {
             get {
                 return ResourceManager.GetString("PeriodEnergySpectrum", resourceCulture);
@@ -251,6 +257,12 @@ namespace BriraTra.Swip.Swan {
             }
         }
         
+        internal static string SwanForcingInputBoundary {
+            get {
+                return ResourceManager.GetString("SwanForcingInputBoundary", resourceCulture);
+            }
+        }
+        
         internal static string SwanForcingInputDouble {
             get {
                 return ResourceManager.GetString("SwanForcingInputDouble", resourceCulture);
@@ -278,6 +290,12 @@ namespace BriraTra.Swip.Swan {
         internal static string SwanModel {
             get {
                 return ResourceManager.GetString("SwanModel", resourceCulture);
+            }
+        }
+        
+        internal static string SwanModelInputDouble {
+            get {
+                return ResourceManager.GetString("SwanModelInputDouble", resourceCulture);
             }
         }
         
@@ -326,6 +344,12 @@ namespace BriraTra.Swip.Swan {
         internal static string SwanSpatialVector2DDataSource {
             get {
                 return ResourceManager.GetString("SwanSpatialVector2DDataSource", resourceCulture);
+            }
+        }
+        
+        internal static string SwanSpecificOutput {
+            get {
+                return ResourceManager.GetString("SwanSpecificOutput", resourceCulture);
             }
         }
         
