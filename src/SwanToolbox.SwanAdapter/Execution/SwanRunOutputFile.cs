@@ -96,9 +96,10 @@ namespace BriraTra.Swip.Swan.Execution
 
                 foreach (var projectDomain in domainList)
                 {
+                    var domain = this.startInfo.Domains.Single(d => d.RelativePath == projectDomain.DomainRelativePath);
                     if (output.GetType() == typeof(SwanOutput))
                     {
-                        grid = output.Domain.Grid;
+                        grid = domain.Grid;
                     }
 
                     var thisProgress = (99d * counter++) / swanProjectDomainCount;
@@ -106,7 +107,6 @@ namespace BriraTra.Swip.Swan.Execution
                     TraceSource.TraceInformation(string.Format(SwanResources.ProcessingResults, name, projectDomain.DomainName));
                     this.cancellationToken.ThrowIfCancellationRequested();
 
-                    var domain = this.startInfo.Domains.Single(d => d.RelativePath == projectDomain.DomainRelativePath);
                     var file = Path.Combine(projectDomain.OutputsDirectory, fileName);
                     if (!File.Exists(file))
                     {

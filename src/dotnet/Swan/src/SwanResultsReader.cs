@@ -110,7 +110,7 @@ internal class SwanResultsReader(
                                 break;
                             }
 
-                            value += v.Value * (1 - (2 * point.Weight / sumWeight));
+                            value += v.Value * (1 - (2 * point.Weight / sumWeight)) / (polygon.Corners.Length - 2);
                         }
 
                         if (valueNotNull)
@@ -252,7 +252,7 @@ internal class SwanResultsReader(
                             {
                                 value ??= new Vector2D(0.0, 0.0);
 
-                                var w = 1 - (2 * point.Weight / sumWeight);
+                                var w = (1 - (2 * point.Weight / sumWeight)) / (polygon.Corners.Length - 2);
                                 value.X += v.X * w;
                                 value.Y += v.Y * w;
                             }
