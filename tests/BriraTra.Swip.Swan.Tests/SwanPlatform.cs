@@ -115,7 +115,7 @@ internal sealed class SwanPlatform : IDisposable
     /// Sets the model up as a user does: HS on all domains, FOR on the main domain, HS on a frame grid between the main
     /// domain's compute points; wind, default water level and boundary conditions; scheduler enabled. Then saves it.
     /// </summary>
-    public SwanModel ImportAndConfigure(bool wind = true, bool waterLevel = true, int boundaryHours = 48, string folder = null)
+    public SwanModel ImportAndConfigure(bool wind = true, bool waterLevel = true, int boundaryFromHour = -48, string folder = null)
     {
         var model = this.Import(folder);
         var main = this.Domain("Main");
@@ -125,7 +125,7 @@ internal sealed class SwanPlatform : IDisposable
         model.ForcingOptions = new SwanForcingOptions { Wind = wind, WaterLevel = waterLevel, BoundaryConditions = true };
         model.Inputs.Wind.Add(new SwanForcingInputVector2D { ScalarTimeSeries = Series(new Vector2D(8, -3)) });
         model.Inputs.WaterLevel.Add(new SwanForcingInputDouble { DefaultValue = 0.4 });
-        model.Inputs.BoundaryConditions.WaveHeight.ScalarTimeSeries = Series(1.5, boundaryHours);
+        model.Inputs.BoundaryConditions.WaveHeight.ScalarTimeSeries = Series(1.5, boundaryFromHour);
         model.Inputs.BoundaryConditions.PeriodEnergySpectrum.ScalarTimeSeries = Series(8.0);
         model.Inputs.BoundaryConditions.WaveDirection.ScalarTimeSeries = Series(270.0);
         model.Inputs.BoundaryConditions.CoefDirectionalSpreading.ScalarTimeSeries = Series(20.0);
@@ -174,12 +174,12 @@ internal sealed class SwanPlatform : IDisposable
     };
 
     /// <summary>
-    /// An hourly series of one value, from two days before now to the given number of hours after.
+    /// An hourly series of one value, from the given hour to two days after now.
     /// </summary>
-    public static TimeSeries<T> Series<T>(T value, int hoursAfter = 48)
+    public static TimeSeries<T> Series<T>(T value, int fromHour = -48)
     {
         var series = new TimeSeries<T>();
-        series.Source.SaveDataSamples(Enumerable.Range(-48, 48 + hoursAfter + 1).Select(h => new DataSample<T>(Now.AddHours(h), value)), Now);
+        series.Source.SaveDataSamples(Enumerable.Range(fromHour, 49 - fromHour).Select(h => new DataSample<T>(Now.AddHours(h), value)), Now);
         return series;
     }
 }
