@@ -1,5 +1,6 @@
 // The example does the Influx platform's part: it loads SwanModule with the stand-ins of stubs/ and drives each job
 // as the platform does. Usage: dotnet run --project example [-- <folder of a SWAN project>]
+using System.Diagnostics;
 using System.IO.Compression;
 using BriraTra.Swip.Swan;
 using BriraTra.Swip.Swan.Execution;
@@ -34,6 +35,7 @@ try
         Directory.Delete(InfluxEnvironment.DataDirectory, true);
     }
 
+    TraceSourceExtensions.SharedListeners.Add(new ConsoleTraceListener());
     RemoteProcess.ExecutableProfiles[string.Empty] = Path.Combine(AppContext.BaseDirectory, configuration["ComputeManager:DefaultExecutableProfile"]);
 
     // The platform's services and configuration.

@@ -46,8 +46,6 @@ namespace OndeoSystems.Influx.Execution
 
         public bool? Success { get; private set; }
 
-        public DateTime? EndTime { get; private set; }
-
         public virtual string RunDirectory => Path.Combine(InfluxEnvironment.DataDirectory, this.directoryName, this.Id.ToString("00000000"));
 
         public virtual void SerializeExtraInformation(XElement element)
@@ -58,11 +56,7 @@ namespace OndeoSystems.Influx.Execution
         {
         }
 
-        public void ExecutionEnd(bool success)
-        {
-            this.Success = success;
-            this.EndTime = DateTime.UtcNow;
-        }
+        public void ExecutionEnd(bool success) => this.Success = success;
     }
 
     public abstract class ModelExecution<TModel>(string directoryName) : ModelExecution(directoryName) where TModel : Model

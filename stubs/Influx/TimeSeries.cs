@@ -73,16 +73,12 @@ namespace OndeoSystems.Influx.TimeSeries
     {
         private readonly SortedDictionary<DateTime, DataSample<T>> samples = [];
 
-        public DateTime? LastForecastTime { get; private set; }
-
         public void SaveDataSamples(IEnumerable<DataSample<T>> dataSamples, DateTime forecastTime)
         {
             foreach (var sample in dataSamples)
             {
                 this.samples[sample.Time] = sample;
             }
-
-            this.LastForecastTime = forecastTime;
         }
 
         public DataSample<T>[] GetDataSamples() => [.. this.samples.Values];
