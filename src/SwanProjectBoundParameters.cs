@@ -15,6 +15,8 @@ internal class SwanProjectBoundParameters : SwanProjectFileItem
         : base(FormatLine(originalLine, fileNameOriginal, fileNameUpdated))
     {
         OriginalLine = originalLine;
+        FileNameOriginal = fileNameOriginal;
+        FileNameUpdated = fileNameUpdated;
     }
 
     public string FileNameOriginal { get; set; }

@@ -74,9 +74,9 @@ internal class SwanProjectCommandLineParser
         var target = parameter.Name;
         for (var i = 0; i < splitedValues.Length; i++)
         {
-            if (splitedValues[i].StartsWith(target, StringComparison.CurrentCultureIgnoreCase))
+            if (splitedValues[i].StartsWith(target, StringComparison.CurrentCultureIgnoreCase) && i + 1 < splitedValues.Length)
             {
-                var val = double.Parse(splitedValues[i + 1], CultureInfo.InvariantCulture);
+                var val = typeof(T) == typeof(string) ? splitedValues[i + 1].Trim('\'') : (object)double.Parse(splitedValues[i + 1], CultureInfo.InvariantCulture);
                 parameter.Value = val;
                 break;
             }

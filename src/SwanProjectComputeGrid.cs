@@ -142,7 +142,10 @@ internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
         if (OriginalLine.Split(' ')[1]
             .StartsWith("UNSTRUC", StringComparison.InvariantCultureIgnoreCase))
         {
-            Parser.AddParameter<SwanReadGridTypes>().AddParameter<SwanGridGeneratorUnstruct>();
+            Parser.AddParameter<SwanReadGridTypes>().AddParameter<SwanGridGeneratorUnstruct>()
+                .AddParameterFollowedByValue<string>(name: "ADCIRC")
+                .AddParameterFollowedByValue<string>(name: "TRIA")
+                .AddParameterFollowedByValue<string>(name: "EASY");
         }
         else
         {

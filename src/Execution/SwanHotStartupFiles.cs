@@ -16,7 +16,7 @@ public class SwanHotStartupFiles
 
         foreach (var domain in project.AllDomains)
         {
-            instance.AddFile(domain.DomainRelativePath, "HotFile");
+            instance.AddFile(domain, "HotFile");
         }
 
         return instance;

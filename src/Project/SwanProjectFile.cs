@@ -172,14 +172,14 @@ internal class SwanProjectFile
                 {
                     bool inprogres = false;
                     int index = subs.IndexOf(w);
-                    while (!inprogres)
+                    while (!inprogres && index >= 0)
                     {
                         subs[index] += " " + subs[index + 1];
                         if (subs[index + 1].TrimEnd().EndsWith(searchCote.ToString()))
                         {
                             inprogres = true;
                         }
-                        index++;
+                        subs.RemoveAt(index + 1);
                     }
                 }
 
@@ -323,7 +323,7 @@ internal class SwanProjectFile
         this.RegisterProcessor("WIND", (line) =>
         {
             this.ForcedWindVelocity = line.Split(' ')[1].Trim('\'');
-            this.ForcedWindDirection = line.Split(' ')[1].Trim('\'');
+            this.ForcedWindDirection = line.Split(' ')[2].Trim('\'');
             return new SwanProjectFileItemComment(string.Empty);
         });
 

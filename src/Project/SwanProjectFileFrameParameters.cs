@@ -81,5 +81,5 @@ internal class SwanProjectFileFrameParameters : SwanProjectFileItem
         .AddParameter<string>("MYFR");
 
     private static string FormatLine(string gridName, double? originX, double? originY, double? directionAxisX, double? lengthX, double? lengthY, double? numberMeshesLongitude, double? numberMeshesLatitude) =>
-        $"FRAME '{gridName}' XPFR={originX} YPFR={originY} ALPFR={directionAxisX} XLENFR={lengthX} YLENFR={lengthY} MXFR={numberMeshesLongitude} MYFR={numberMeshesLatitude}";
+        FormattableString.Invariant($"FRAME '{gridName}' XPFR={originX} YPFR={originY} ALPFR={directionAxisX} XLENFR={lengthX} YLENFR={lengthY} MXFR={numberMeshesLongitude} MYFR={numberMeshesLatitude}");
 }

@@ -166,7 +166,8 @@ public class JobTests
     public void ColdThenScheduledHotStartRunsSaveTheOutputsAndRecordTheExecutions()
     {
         using var platform = new SwanPlatform();
-        var model = platform.ImportAndConfigure();
+        var boundary = "BOUNDSPEC SIDE WEST CCW CONSTANT FILE 'inputs/TPAR_W.DAT' 1";
+        var model = platform.ImportAndConfigure(folder: platform.CopySample(null, "Main/INPUT", boundary, boundary + "\nBOUNDSPEC SIDE SOUTH CCW CONSTANT FILE 'inputs/TPAR_S.DAT' 1"));
         var task = platform.Start();
         var options = (SwanRunUserParameters)task.GetUserRunDefaultOptions();
 
@@ -182,6 +183,8 @@ public class JobTests
         Assert.Contains("SWAN stand-in", File.ReadAllText(Path.Combine(hot.RunDirectory, "Swan_Nested.log")));
         Assert.Equal(14, File.ReadAllLines(Path.Combine(mainFolder, "inputs", "VentSWAN.vent")).Length);
         Assert.Equal("20261210.000000  1.500000 8.00000 270.000000 20.00000".Length, File.ReadAllLines(Path.Combine(mainFolder, "inputs", "TPAR1.dat"))[1].Length);
+        Assert.Contains("BOUNDSPEC SIDE SOUTH CCW CONSTANT FILE 'inputs/TPAR2.dat' 1", File.ReadAllLines(Path.Combine(mainFolder, "INPUT")));
+        Assert.True(File.Exists(Path.Combine(mainFolder, "inputs", "TPAR2.dat")));
 
         // The SWAN stand-in gives each compute point p the value p + h / 100, h the hour of the output time.
         var end = options.TimeOfForecast.AddHours(13);
@@ -191,6 +194,11 @@ public class JobTests
         AssertLastSample(platform, "Main", "Frame", end, 22, (0, 0, 4 + h), (2, 1, 11 + h));
         var vector = Assert.Single(platform.Store.GetEntities<SpatialVector2DTimeSeries>()).Source.GetDataSamples()[^1];
         Assert.Equal((end, 2 + h, -(2 + h)), (vector.Time, Math.Round(vector.Value[1, 0].X, 6), Math.Round(vector.Value[1, 0].Y, 6)));
+
+        // A hot start needs the hot file that the previous run left in each domain.
+        var hotFile = Path.Combine(hot.RunDirectory, "Main", "Nested", "outputs", "HotFile");
+        File.Delete(hotFile);
+        Assert.Equal(hotFile, Assert.Throws<FileNotFoundException>(() => platform.Run(task, options.TimeOfForecast.AddHours(2))).Message);
     }
 
     private static void AssertLastSample(SwanPlatform platform, string domain, string grid, DateTime time, int count, params (int Column, int Row, double Value)[] cells)

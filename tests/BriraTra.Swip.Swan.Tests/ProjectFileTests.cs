@@ -1,3 +1,4 @@
+using System.Globalization;
 using BriraTra.Swip.Swan.Project;
 using OndeoSystems.Influx.Spatial;
 using Xunit;
@@ -33,6 +34,41 @@ public sealed class ProjectFileTests : IDisposable
         Assert.Equal("CGRID REGULAR XPC=100 YPC=200 ALPC=0 XLENC=50 YLENC=20 MXC=5 MYC=2 CIRCLE MDC=36 FLOW=0.05 FHIGH=1 MSC=24", lines[0]);
         Assert.True(lines[1].EndsWith('&') && lines.All(l => l.Length <= 119));
         Assert.Equal(points, string.Concat(lines.Skip(1).TakeWhile(l => !l.StartsWith("INIT")).Select(l => l.TrimEnd('&'))).Trim());
+
+        // Quoted values with spaces are kept whole, once.
+        var table = "TABLE 'NEST POINTS' HEADER 'OUTPUTS/NEST TABLE.TAB' XP YP DEP HS HSWELL DIR PDIR TDIR TM01 RTP TM02 FSPR DSPR VEL WIND OUTPUT";
+        this.Read(table, "COMPUTE NONSTAT TBEGC=20260102.000000 DELTC=10 MIN TENDC=20260102.120000").Save();
+        Assert.Equal(table, string.Concat(File.ReadAllLines(this.InputPath).SkipLast(1).Select(l => l.TrimEnd('&'))).Trim());
+    }
+
+    [Fact]
+    public void ReadTakesTheWindAndTheFilesOfAnUnstructuredGrid()
+    {
+        var file = this.Read("CGRID UNSTRUCTURED CIRCLE MDC=36 FLOW=0.05 FHIGH=1 MSC=24", "READGRID UNSTRUCTURED TRIANGLE 'inputs/mesh'", "WIND 10 270");
+
+        Assert.Equal(("10", "270"), (file.ForcedWindVelocity, file.ForcedWindDirection));
+        Assert.Equal(("INPUTS/MESH", null, null), (file.ComputeGrid.NecessaryInfoTriangle, file.ComputeGrid.NecessaryInfoEasyMesh, file.ComputeGrid.NecessaryInfoFileFort));
+        Assert.Null(this.Read("CGRID UNSTRUCTURED CIRCLE MDC=36", "READGRID UNSTRUCTURED ADCIRC").ComputeGrid.NecessaryInfoFileFort);
+    }
+
+    [Fact]
+    public void NewItemsWriteTheirFileAndInvariantNumbers()
+    {
+        var bound = new SwanProjectBoundParameters("BOUNDSPEC SIDE WEST CCW CONSTANT FILE 'inputs/TPAR_W.DAT' 1", "inputs/TPAR_W.DAT", "inputs/TPAR1.dat");
+        Assert.Equal(["BOUNDSPEC SIDE WEST CCW CONSTANT FILE 'inputs/TPAR1.dat' 1"], bound.GetContent());
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
+        try
+        {
+            var frame = new SwanProjectFileFrameParameters("F", 0.5, 1.5, 0, 1000.5, 20, 3, 2);
+            Assert.Equal("FRAME 'F' XPFR=0.5 YPFR=1.5 ALPFR=0 XLENFR=1000.5 YLENFR=20 MXFR=3 MYFR=2", frame.OriginalLine);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -322,6 +322,7 @@ namespace BriraTra.Swip.Swan.Execution
                         }
 
                         boundParameter.FileNameUpdated = Path.Combine("inputs", fileName);
+                        index++;
                     }
                 }
                 else
