@@ -16,7 +16,7 @@ internal class SwanProjectCommandLineParser
 
     public SwanProjectCommandLineParser AddParameter<T>(string name)
     {
-        var parameter = new SwanProjectParameterValue2<T>(name);
+        var parameter = new SwanProjectParameterValue<T>(name);
         parameters.Add(key: name, value: parameter);
 
         if (typeof(T).IsEnum)
@@ -44,15 +44,15 @@ internal class SwanProjectCommandLineParser
             }
 
             object convertedValue = null;
-            if (parameter is SwanProjectParameterValue2<double?>)
+            if (parameter is SwanProjectParameterValue<double?>)
             {
                 convertedValue = double.Parse(fields[1], CultureInfo.InvariantCulture);
             }
-            else if (parameter is SwanProjectParameterValue2<int?>)
+            else if (parameter is SwanProjectParameterValue<int?>)
             {
                 convertedValue = int.Parse(fields[1], CultureInfo.InvariantCulture);
             }
-            else if (parameter is SwanProjectParameterValue2<string>)
+            else if (parameter is SwanProjectParameterValue<string>)
             {
                 convertedValue = fields[1];
             }
@@ -68,7 +68,7 @@ internal class SwanProjectCommandLineParser
 
     public SwanProjectCommandLineParser AddParameterFollowedByValue<T>(string name)
     {
-        SwanProjectParameterValue parameter = new SwanProjectParameterValue2<T>(name);
+        SwanProjectParameterValue parameter = new SwanProjectParameterValue<T>(name);
         parameters.Add(key: name, value: parameter);
 
         var target = parameter.Name;
