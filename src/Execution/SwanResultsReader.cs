@@ -286,7 +286,7 @@ internal class SwanResultsReader(
                 var value = double.Parse(part, System.Globalization.NumberStyles.Any,
                     System.Globalization.CultureInfo.InvariantCulture);
 
-                if (value == -999.0)
+                if (value == Consts.ExceptionValue)
                 {
                     list.Add(null);
                 }
@@ -316,7 +316,7 @@ internal class SwanResultsReader(
                 Vector2D? vector = null;
                 if (isFirst)
                 {
-                    if (value != -999.0)
+                    if (value != Consts.ExceptionValue)
                     {
                         vector = new Vector2D(value, 0.0);
                     }
@@ -325,12 +325,12 @@ internal class SwanResultsReader(
                 }
                 else
                 {
-                    if (value == -999.0)
+                    if (value == Consts.ExceptionValue)
                     {
                         rawComponents[counter] = null;
                     }
 
-                    if (value != -999.0 && rawComponents[counter] is not null)
+                    if (value != Consts.ExceptionValue && rawComponents[counter] is not null)
                     {
                         rawComponents[counter].Y = value;
                     }

@@ -313,7 +313,7 @@ namespace BriraTra.Swip.Swan.Execution
                             for (int i = 0; i < hs.Length; i++)
                             {
                                 outputFileStream.WriteLine(string.Format("{0}  {1} {2} {3} {4}",
-                                    hs[i].Time.ToString("yyyyMMdd.HHmmss"),
+                                    hs[i].Time.ToString(Consts.TimePattern),
                                     hs[i].Value.ToString("N6", CultureInfo.InvariantCulture),
                                     tps[i].Value.ToString("N5", CultureInfo.InvariantCulture),
                                     dir[i].Value.ToString("N6", CultureInfo.InvariantCulture),
@@ -342,7 +342,7 @@ namespace BriraTra.Swip.Swan.Execution
                     {
                         swanOut.TimeInterval = outputInterval;
                         swanOut.TimeIntervalDuration = outputIntervalDuration;
-                        swanOut.StartTimeCompute = this.startInfo.StartTime.ToString("yyyyMMdd.HHmmss");
+                        swanOut.StartTimeCompute = this.startInfo.StartTime.ToString(Consts.TimePattern);
                     }
                 }
             }
@@ -379,7 +379,7 @@ namespace BriraTra.Swip.Swan.Execution
         /// <returns>The path of the output file</returns>
         private string WriteSampleToFile<TSample>(DataSample<TSample> sample, string directoryName, string type, int rows, int columns)
         {
-            var fileName = string.Format("{0}_{1}", type.ToUpper(), sample.Time.ToString("yyyyMMdd.HHmmss"));
+            var fileName = string.Format("{0}_{1}", type.ToUpper(), sample.Time.ToString(Consts.TimePattern));
             using (var outputFileStream = new StreamWriter(Path.Combine(directoryName, fileName)))
             {
                 if (typeof(TSample) == typeof(double))

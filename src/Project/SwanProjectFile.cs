@@ -112,7 +112,7 @@ internal class SwanProjectFile
                 }
             }
 
-            blockFile = new SwanProjectFileItemComment($"QUANTITY {string.Join(" ", this.Block.Select(e => e.OutputType))} EXCV={-999.0} {excv}");
+            blockFile = new SwanProjectFileItemComment($"QUANTITY {string.Join(" ", this.Block.Select(e => e.OutputType))} EXCV={Consts.ExceptionValue} {excv}");
             SwanProjectFileCompute? computeFile = this.items.OfType<SwanProjectFileCompute>().First(e => e != null);
             int indexBlocks = this.items.IndexOf(computeFile);
 

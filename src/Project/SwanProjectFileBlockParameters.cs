@@ -62,6 +62,6 @@ internal class SwanProjectFileBlockParameters : SwanProjectFileItem
         string path = string.Format("{0}/Output_{1}", "outputs", outputType.ToString());
         SwanTimeSpan timeStep = new(timestep);
 
-        return $"BLOCK '{gridName}' NOHEADER '{path}' LAY IDLA=3 {outputType.ToString()} OUTPUT TBEGBLK={startTime.ToString("yyyyMMdd.HHmmss")} DELTBLK={timeStep.Value} {timeStep.Unit}";
+        return $"BLOCK '{gridName}' NOHEADER '{path}' LAY IDLA=3 {outputType.ToString()} OUTPUT TBEGBLK={startTime.ToString(Consts.TimePattern)} DELTBLK={timeStep.Value} {timeStep.Unit}";
     }
 }

@@ -65,6 +65,6 @@ internal class SwanProjectFileCompute : SwanProjectFileItem
     private static string FormatLine(DateTime startTime, DateTime endTime, TimeSpan timespan)
     {
         SwanTimeSpan timeStep = new(timespan);
-        return $"COMPUTE NONSTAT TBEGC={startTime.ToString("yyyyMMdd.HHmmss")} DELTC={timeStep.Value} {timeStep.Unit} TENDC={endTime.ToString("yyyyMMdd.HHmmss")}";
+        return $"COMPUTE NONSTAT TBEGC={startTime.ToString(Consts.TimePattern)} DELTC={timeStep.Value} {timeStep.Unit} TENDC={endTime.ToString(Consts.TimePattern)}";
     }
 }

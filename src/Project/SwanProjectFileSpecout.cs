@@ -79,7 +79,7 @@ internal class SwanProjectFileSpecout : SwanProjectFileItem
                 fileNameCurve,
                 compFrequency,
                 fileName,
-                startTime.ToString("yyyyMMdd.HHmmss"),
+                startTime.ToString(Consts.TimePattern),
                 duration.Value, duration.Unit);
     }
 

@@ -144,10 +144,10 @@ internal class SwanProjectForcing : SwanProjectFileItemWithGrid
 
         // Sets time
         var timeLine = string.Format(" NONSTAT TBEGINP={0} DELTINP={1} {2} TENDINP={3}",
-                                     startTime.ToString("yyyyMMdd.HHmmss"),
+                                     startTime.ToString(Consts.TimePattern),
                                      duration.Value,
                                      duration.Unit,
-                                     endTime.ToString("yyyyMMdd.HHmmss"));
+                                     endTime.ToString(Consts.TimePattern));
         return result + timeLine;
     }
 
