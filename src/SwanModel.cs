@@ -335,9 +335,9 @@ public class SwanModel : Model
 
     private static void PopulateDomains(IEnumerable<SwanDomain> nonFilteredDomains, Guid parentId, List<SwanDomain> list)
     {
-        var filtereDomains = nonFilteredDomains.Where(e => e.Parent != null && e.Parent.Id == parentId).ToList();
-        list.AddRange(filtereDomains);
-        filtereDomains.ForEach(d => PopulateDomains(nonFilteredDomains, d.Id, list));
+        var filteredDomains = nonFilteredDomains.Where(e => e.Parent != null && e.Parent.Id == parentId).ToList();
+        list.AddRange(filteredDomains);
+        filteredDomains.ForEach(d => PopulateDomains(nonFilteredDomains, d.Id, list));
     }
 
     private static List<SwanDomain> GetOutputDomain(SwanOutput output, List<SwanDomain> allDomains)

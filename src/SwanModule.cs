@@ -59,7 +59,7 @@ public class SwanModule : InfluxModule
         foreach (var model in modelsToSchedule)
         {
             var domains = model.GetDomains(context.EntityStore.Entities.OfType<SwanDomain>().ToList());
-            var solFlyTask = new SwanTask(model, domains, modelExecutionRepository);
+            var swanTask = new SwanTask(model, domains, modelExecutionRepository);
             var periodicTaskConfiguration = new TaskConfiguration(model.RunConfiguration.InfluxScheduler)
             {
                 RunImmediatelyAfterStartup = false,
@@ -72,7 +72,7 @@ public class SwanModule : InfluxModule
                 periodicTaskConfiguration.AppendTrigger(model.RunConfiguration.ContiniousSchedule.Period);
             }
 
-            taskRegistrationService.RegisterTask(SwanResources.TaskName.FormatCurrentCulture(model.Name), solFlyTask, periodicTaskConfiguration);
+            taskRegistrationService.RegisterTask(SwanResources.TaskName.FormatCurrentCulture(model.Name), swanTask, periodicTaskConfiguration);
         }
 
         var groupProvider = context.GetService<IHierarchyGroupProvider>();

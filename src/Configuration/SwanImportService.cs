@@ -105,7 +105,6 @@ namespace BriraTra.Swip.Swan.Configuration
                 }
                 foreach (string inputFile in inputFiles)
                 {
-                    FileInfo info = new FileInfo(inputFile);
                     File.Delete(inputFile);
                 }
 
@@ -143,11 +142,11 @@ namespace BriraTra.Swip.Swan.Configuration
 
             // Domain to remove
             var existingDomains = this.GetAllDomains();
-            var processedDmains = processedDomains.Values.ToArray();
+            var processedDomainList = processedDomains.Values.ToArray();
 
             foreach (var domain in existingDomains)
             {
-                if (!processedDmains.Any(d => d.Id == domain.Id))
+                if (!processedDomainList.Any(d => d.Id == domain.Id))
                 {
                     this.context.DeleteEntity(domain);
                 }

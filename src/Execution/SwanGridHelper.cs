@@ -165,11 +165,11 @@ internal static class SwanGridHelper
     {
         var edges = new List<SwanCellEdge>();
 
-        using var s = new StreamReader(filename);
-        s.ReadLine();
-        while (!s.EndOfStream)
+        using var reader = new StreamReader(filename);
+        reader.ReadLine();
+        while (!reader.EndOfStream)
         {
-            string line = s.ReadLine()!;
+            string line = reader.ReadLine()!;
 
             var tokens = line.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -194,11 +194,11 @@ internal static class SwanGridHelper
 
         var cells = new List<SwanCell>();
 
-        using var s = new StreamReader(filename);
-        s.ReadLine();
-        while (!s.EndOfStream)
+        using var reader = new StreamReader(filename);
+        reader.ReadLine();
+        while (!reader.EndOfStream)
         {
-            string line = s.ReadLine()!;
+            string line = reader.ReadLine()!;
             var tokens = line.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
 
             int index = int.Parse(tokens[0], CultureInfo.InvariantCulture);

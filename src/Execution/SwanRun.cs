@@ -25,12 +25,11 @@ internal class SwanRun
         this.context = context;
         this.previousSwanProjectRun = previousSwanProjectRun;
 
-        String processName = model.Name;
         this.modelExecution =
             this.context.ModelExecutionRepository.CreateNewModelExecution<SwanModelExecution>
             (
                 this.model,
-                processName,
+                this.model.Name,
                 startInfo.TimeOfForecast
             );
         this.modelExecution.Hindcast = startInfo.Hindcast;
@@ -134,24 +133,24 @@ internal class SwanRun
 
             var output = string.Empty;
 
-            var sTermRemoteComputerName = "localhost";
-            var sPermRunDirectory = domain.DomainAbsoluteDirectory;
+            var computerName = "localhost";
+            var runDirectory = domain.DomainAbsoluteDirectory;
             if (this.startInfo.Options.UseRemoteExecution)
             {
-                sTermRemoteComputerName = this.startInfo.Options.RemoteNodeName;
-                sPermRunDirectory =
+                computerName = this.startInfo.Options.RemoteNodeName;
+                runDirectory =
                     domain.DomainAbsoluteDirectory.Replace(InfluxEnvironment.DataDirectory,
                         InfluxEnvironment.NetShareDataDirectory);
             }
 
             TraceSource.TraceInformation(StringHelper.FormatCurrentCulture(ExecutionResources.StartingSwanProcess,
                 this.startInfo.Options.ExecutableProfileName,
-                sPermRunDirectory));
+                runDirectory));
 
             RemoteProcessInformation process = new(
-                sTermRemoteComputerName,
+                computerName,
                 this.startInfo.Options.ExecutableProfileName,
-                sPermRunDirectory);
+                runDirectory);
 
             var urlTemplate = SwanEnvironment.RemoteNodeUseSsl ? "https://{0}" : "http://{0}";
 
@@ -181,12 +180,12 @@ internal class SwanRun
                 var jobStatus = remoteProcess.StartRemoteExecution(jobName,
                     string.Format("Swan {0} [{1}]", this.startInfo.Model.Name, Environment.MachineName), "Cowama");
                 var message = StringHelper.FormatCurrentCulture(ExecutionResources.SwanProcessStarted,
-                    sTermRemoteComputerName,
+                    computerName,
                     jobStatus.Id);
                 TraceSource.TraceInformation(message);
                 progress.ReportOperation(message);
                 this.modelExecution.JobIdentifier = jobStatus.Id;
-                this.modelExecution.ExecutionMachine = sTermRemoteComputerName;
+                this.modelExecution.ExecutionMachine = computerName;
                 this.context.ModelExecutionRepository.Save(this.modelExecution);
                 while (!remoteProcess.HasExited)
                 {
@@ -235,7 +234,7 @@ internal class SwanRun
 
     private void SaveResults(TaskProgress progress)
     {
-        SwanRunOutputFile preparation = new(this.startInfo, this.context, progress);
-        preparation.ReadOutputs();
+        SwanRunOutputFile outputFile = new(this.startInfo, this.context, progress);
+        outputFile.ReadOutputs();
     }
 }

@@ -58,7 +58,7 @@ namespace BriraTra.Swip.Swan.Execution
 
         internal void WriteInputFiles()
         {
-            var swanFilesWrite = new SwanWriteInputFiles(this.timeSeriesWriter, this.domains, this.cancellationToken, this.startInfo);
+            _ = new SwanWriteInputFiles(this.timeSeriesWriter, this.domains, this.cancellationToken, this.startInfo);
         }
 
         private void UnzipProject(string directory)

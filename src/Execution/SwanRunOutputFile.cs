@@ -85,13 +85,13 @@ namespace BriraTra.Swip.Swan.Execution
                 }
                 else
                 {
-                    var swan = this.swanProject.AllDomains.SingleOrDefault(e => e.DomainName == output.Domain.Name);
-                    if (swan == null)
+                    var outputDomain = this.swanProject.AllDomains.SingleOrDefault(e => e.DomainName == output.Domain.Name);
+                    if (outputDomain == null)
                     {
                         continue;
                     }
 
-                    domainList.Add(swan);
+                    domainList.Add(outputDomain);
                 }
 
                 foreach (var projectDomain in domainList)

@@ -95,7 +95,7 @@ namespace BriraTra.Swip.Swan.Execution
             return properties;
         }
 
-        private bool IsSwanProjectIsValid(string path)
+        private bool IsSwanProjectValid(string path)
         {
             try
             {
@@ -197,7 +197,7 @@ namespace BriraTra.Swip.Swan.Execution
                         .OrderBy(r => r.Id)
                         .LastOrDefault();
 
-                if (result != null && IsSwanProjectIsValid(result.RunDirectory))
+                if (result != null && IsSwanProjectValid(result.RunDirectory))
                 {
                     previousExecutionId = result.Id;
                     previousProject = new SwanProject(result.RunDirectory);

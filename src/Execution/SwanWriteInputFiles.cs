@@ -63,9 +63,7 @@ internal class SwanWriteInputFiles
         var compute = domain.ProjectDomain.ProjectFile.ComputeElements.First();
         var timeInterval = compute.TimeInterval.Value;
         var timeUnit = compute.TimeIntervalDuration;
-        var timeInterval1 = new SwanTimeSpan(timeInterval, timeUnit);
-
-        var timeStep = timeInterval1.ToTimeSpan();
+        var timeStep = new SwanTimeSpan(timeInterval, timeUnit).ToTimeSpan();
 
         domain.ProjectDomain.ProjectFile.ComputeElements.Clear();
 

@@ -5,9 +5,9 @@ internal class SwanProjectBoundParameters : SwanProjectFileItem
     public SwanProjectBoundParameters(string line)
         : base(line)
     {
-        Regex r = new Regex("'.*?'");
-        var rr = r.Matches(line)[0].Value.Replace("'", string.Empty);
-        FileNameOriginal = new FileInfo(rr).Name;
+        Regex quotedValue = new Regex("'.*?'");
+        var filePath = quotedValue.Matches(line)[0].Value.Replace("'", string.Empty);
+        FileNameOriginal = new FileInfo(filePath).Name;
         FileNameUpdated = FileNameOriginal;
     }
 
@@ -25,9 +25,9 @@ internal class SwanProjectBoundParameters : SwanProjectFileItem
     public override string[] GetContent()
     {
         string input = Parser.Content;
-        Regex r = new Regex("'.*?'");
-        var rr = r.Matches(OriginalLine)[0].Value.Replace("'", string.Empty);
-        input = OriginalLine.Replace(rr, FileNameUpdated);
+        Regex quotedValue = new Regex("'.*?'");
+        var filePath = quotedValue.Matches(OriginalLine)[0].Value.Replace("'", string.Empty);
+        input = OriginalLine.Replace(filePath, FileNameUpdated);
 
         return new[] { input };
     }

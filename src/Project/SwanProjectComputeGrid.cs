@@ -7,10 +7,10 @@ internal class SwanProjectComputeGrid : SwanProjectFileItemWithGrid
     {
        if(readLine.IndexOf("'") > 0)
         {
-            Regex r = new Regex("'(?<series>.+)'");
-            var rr = r.Match(readLine);
-            var filename = new FileInfo(rr.Groups["series"].Value);
-            FileName = filename.Name;
+            Regex seriesRegex = new Regex("'(?<series>.+)'");
+            var seriesMatch = seriesRegex.Match(readLine);
+            var seriesFile = new FileInfo(seriesMatch.Groups["series"].Value);
+            FileName = seriesFile.Name;
         }
     }
     public SwanProjectComputeGrid Grid { get; set; }

@@ -166,18 +166,18 @@ internal class SwanProjectFile
                 }
 
                 //quote
-                char searchCote = ('\'');
-                List<string> joinWords2 = subs.Where(e => e.Count(a => a == searchCote) == 1).ToList();
-                foreach (string w in joinWords2)
+                char quote = ('\'');
+                List<string> quotedWords = subs.Where(e => e.Count(a => a == quote) == 1).ToList();
+                foreach (string w in quotedWords)
                 {
-                    bool inprogres = false;
+                    bool closed = false;
                     int index = subs.IndexOf(w);
-                    while (!inprogres && index >= 0)
+                    while (!closed && index >= 0)
                     {
                         subs[index] += " " + subs[index + 1];
-                        if (subs[index + 1].TrimEnd().EndsWith(searchCote.ToString()))
+                        if (subs[index + 1].TrimEnd().EndsWith(quote.ToString()))
                         {
-                            inprogres = true;
+                            closed = true;
                         }
                         subs.RemoveAt(index + 1);
                     }
@@ -230,8 +230,8 @@ internal class SwanProjectFile
             {
                 if (l.StartsWith(processor.Keyword, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    string[] nl = lines.Skip(i).ToArray();
-                    SwanProjectFileItem processed = processor.Process(nl);
+                    string[] nextLines = lines.Skip(i).ToArray();
+                    SwanProjectFileItem processed = processor.Process(nextLines);
                     this.items.Add(processed);
 
                     for (int c = processed.GetContent().Length; c > 1; c--)

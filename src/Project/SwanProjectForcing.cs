@@ -127,10 +127,8 @@ internal class SwanProjectForcing : SwanProjectFileItemWithGrid
         var duration = new SwanTimeSpan(timespan);
 
         // Sets spatial grid
-        if (grid is RectangularRegularySpacedSpatialGrid)
+        if (grid is RectangularRegularySpacedSpatialGrid regularyGrid)
         {
-            var regularyGrid = (RectangularRegularySpacedSpatialGrid)grid;
-
             result += " REG XPINP={1} YPINP={2} ALPINP=0 MXINP={3} MYINP={4} DXINP={5} DYINP={6}";
             result = string.Format(CultureInfo.InvariantCulture, result, inputType.ToString(),
             regularyGrid.HorizontalFirstPoint, regularyGrid.VerticalFirstPoint,
