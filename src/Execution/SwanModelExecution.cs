@@ -25,7 +25,7 @@ public class SwanModelExecution : ModelExecution<SwanModel>
     {
         get
         {
-            return Path.Combine(InfluxEnvironment.DataDirectory, $"{DirectoryName}", PathHelper.GetValidStringForFileName(Model.Name), string.Format("{0:00000000}", Id));
+            return Path.Combine(InfluxEnvironment.DataDirectory, DirectoryName, PathHelper.GetValidStringForFileName(Model.Name), string.Format("{0:00000000}", Id));
         }
     }
 

@@ -48,8 +48,8 @@ internal class SwanProjectFileCompute : SwanProjectFileItem
 
         if (this.CreateHotFile)
         {
-            string hostfilePath = Path.Combine("outputs", "HotFile");
-            string hotfile = $"HOTFILE '{hostfilePath}' {SwanGridFormatDatasReader.UNF}";
+            string hotFilePath = Path.Combine("outputs", "HotFile");
+            string hotfile = $"HOTFILE '{hotFilePath}' {SwanGridFormatDatasReader.UNF}";
             content.Add(hotfile);
         }
 

@@ -45,7 +45,7 @@ internal class SwanProjectGeneralParameters(string line) : SwanProjectFileItem(l
         get => Parser.GetParameter<double?>("CDCAP");
     }
 
-    public double? WavehHeightDifference
+    public double? WaveHeightDifference
     {
         get => Parser.GetParameter<double?>("HSRERR");
     }
