@@ -61,7 +61,13 @@ namespace BriraTra.Swip.Swan.Configuration
             {
                 throw;
             }
-            Directory.Delete(this.modelDirectory, true);
+            finally
+            {
+                if (Directory.Exists(this.modelDirectory))
+                {
+                    Directory.Delete(this.modelDirectory, true);
+                }
+            }
         }
 
         private void ZipProject()
@@ -174,7 +180,7 @@ namespace BriraTra.Swip.Swan.Configuration
                 }
                 else
                 {
-                    if ((result.Grid.GetType() != projectDomain.InfluxComputeGrid.GetType() || result.Grid.Rows != projectDomain.InfluxComputeGrid.Rows || result.Grid.Columns != projectDomain.InfluxComputeGrid.Columns || result.Name != projectDomain.DomainName))
+                    if ((result.Grid == null || result.Grid.GetType() != projectDomain.InfluxComputeGrid.GetType() || result.Grid.Rows != projectDomain.InfluxComputeGrid.Rows || result.Grid.Columns != projectDomain.InfluxComputeGrid.Columns || result.Name != projectDomain.DomainName))
                     {
 
                         if (result.Grid != null)
@@ -207,7 +213,7 @@ namespace BriraTra.Swip.Swan.Configuration
                 }
                 else
                 {
-                    if ((result.Grid.GetType() != projectDomain.InfluxComputeGrid.GetType() || result.Grid.Rows != projectDomain.InfluxComputeGrid.Rows || result.Grid.Columns != projectDomain.InfluxComputeGrid.Columns || result.Name != projectDomain.DomainName))
+                    if ((result.Grid == null || result.Grid.GetType() != projectDomain.InfluxComputeGrid.GetType() || result.Grid.Rows != projectDomain.InfluxComputeGrid.Rows || result.Grid.Columns != projectDomain.InfluxComputeGrid.Columns || result.Name != projectDomain.DomainName))
                     {
                         if (result.Grid != null)
                         {

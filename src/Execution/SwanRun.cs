@@ -204,7 +204,7 @@ internal class SwanRun
                     }
 
                     var rate = (99.0 * index) / swanProject.AllDomains.Length;
-                    progress.ReportProgress(Math.Round(rate + remoteProcess.PercentProgress, 1));
+                    progress.ReportProgress(Math.Round(rate + (0.99 * remoteProcess.PercentProgress) / swanProject.AllDomains.Length, 1));
 
                     this.context.CancellationToken.WaitHandle.WaitOne(500);
                 }

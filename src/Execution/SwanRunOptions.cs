@@ -54,7 +54,7 @@ namespace BriraTra.Swip.Swan.Execution
         {
             var xmlSerializer = new DataContractSerializer(typeof(SwanRunOptions));
             var dir = Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }

@@ -142,8 +142,8 @@ namespace BriraTra.Swip.Swan.Execution
                 var swanComputeGrid = domain.ProjectDomain.SwanComputeGrid;
                 forcingGrid = this.GetGridForScalarInput(swanComputeGrid);
 
-                var samplePathFirst = this.WriteSampleToFile(sampleFirst, folderName, FolderWind, forcingGrid.Rows, forcingGrid.Columns);
-                var samplePathSecond = this.WriteSampleToFile(sampleSecond, folderName, FolderWind, forcingGrid.Rows, forcingGrid.Columns);
+                var samplePathFirst = this.WriteSampleToFile(sampleFirst, folderName, FolderWLevel, forcingGrid.Rows, forcingGrid.Columns);
+                var samplePathSecond = this.WriteSampleToFile(sampleSecond, folderName, FolderWLevel, forcingGrid.Rows, forcingGrid.Columns);
 
                 outputFiles.Add(samplePathFirst);
                 outputFiles.Add(samplePathSecond);

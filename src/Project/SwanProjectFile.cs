@@ -262,7 +262,7 @@ internal class SwanProjectFile
 
             if (currentLine.EndsWith("&") || currentLine.EndsWith("_"))
             {
-                currentLine = currentLine.Replace("&", string.Empty);
+                currentLine = currentLine.Replace("&", string.Empty).TrimEnd('_');
             }
             else
             {
@@ -404,7 +404,7 @@ internal class SwanProjectFile
         if (nullItems.Count() > 0)
         {
             List<SwanProjectFileItemComment> comments = [];
-            foreach (TItem item in this.items.OfType<TItem>())
+            foreach (TItem item in this.items.OfType<TItem>().Except(newItems))
             {
                 string newLine = $"$ {item.OriginalLine}";
                 comments.Add(new SwanProjectFileItemComment(newLine));

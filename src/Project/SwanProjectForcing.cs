@@ -23,6 +23,7 @@ internal class SwanProjectForcing : SwanProjectFileItemWithGrid
 
     public SwanProjectForcing(SpatialGrid grid, DateTime startTime, DateTime endTime, TimeSpan timespan, string filename, SwanGridInputType inputType) : base(FormatGridLine(grid, startTime, endTime, timespan, inputType), FormatReadLine(filename, inputType))
     {
+        SeriesFileName = new FileInfo(filename).Name;
     }
 
     internal SwanProjectForcingGrid Grid { get; private set; }

@@ -15,5 +15,5 @@ internal class SwanProjectParameterValue<T>(string name) : SwanProjectParameterV
         Value = value;
     }
 
-    public new T Value { get; set; }
+    public new T Value { get => base.Value is T value ? value : default!; set => base.Value = value; }
 }

@@ -57,6 +57,11 @@ public class JobTests
         Assert.Equal(
             ["Main/INPUT", "Main/Nested/INPUT", "Main/Nested/inputs/BATHY.BOT", "Main/inputs/BATHY.BOT", "Main/inputs/GRID.GRD"],
             zip.Entries.Where(e => e.Name.Length > 0).Select(e => e.FullName).Order(StringComparer.Ordinal));
+
+        // A failed import leaves no extracted files behind.
+        var noInput = Directory.CreateDirectory(Path.Combine(InfluxEnvironment.DataDirectory, "NoInput", "Main")).Parent.FullName;
+        Assert.Throws<NotSupportedException>(() => platform.Import(noInput));
+        Assert.Empty(Directory.GetFileSystemEntries(platform.Store.WorkingDirectory));
     }
 
     [Fact]
@@ -80,6 +85,13 @@ public class JobTests
         result = await model.SynchronizeAsync(new AssetConnectorContext { AssetConnectorFileContent = SwanPlatform.Zip(changed) });
         Assert.Equal([nested, model], result.Updated);
         Assert.Equal((3, gridId), (nested.Grid.Columns, nested.Grid.Id));
+
+        // An update gives a domain stored without a grid its grid.
+        platform.Domain("Main").Grid = null;
+        nested.Grid = null;
+        result = await model.SynchronizeAsync(new AssetConnectorContext { AssetConnectorFileContent = SwanPlatform.Zip(changed) });
+        Assert.Equal([platform.Domain("Main"), nested, model], result.Updated);
+        Assert.Equal((5, 3), (platform.Domain("Main").Grid.Columns, nested.Grid.Columns));
     }
 
     [Fact]
@@ -185,6 +197,7 @@ public class JobTests
         Assert.Equal("20261210.000000  1.500000 8.00000 270.000000 20.00000".Length, File.ReadAllLines(Path.Combine(mainFolder, "inputs", "TPAR1.dat"))[1].Length);
         Assert.Contains("BOUNDSPEC SIDE SOUTH CCW CONSTANT FILE 'inputs/TPAR2.dat' 1", File.ReadAllLines(Path.Combine(mainFolder, "INPUT")));
         Assert.True(File.Exists(Path.Combine(mainFolder, "inputs", "TPAR2.dat")));
+        Assert.All(File.ReadAllLines(Path.Combine(mainFolder, "inputs", "WlevSWAN.wlev")), f => Assert.StartsWith(Path.Combine("inputs", "wlev", "WLEV_"), f));
 
         // The SWAN stand-in gives each compute point p the value p + h / 100, h the hour of the output time.
         var end = options.TimeOfForecast.AddHours(13);

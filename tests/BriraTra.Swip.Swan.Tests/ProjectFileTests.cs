@@ -49,6 +49,9 @@ public sealed class ProjectFileTests : IDisposable
         Assert.Equal(("10", "270"), (file.ForcedWindVelocity, file.ForcedWindDirection));
         Assert.Equal(("INPUTS/MESH", null, null), (file.ComputeGrid.NecessaryInfoTriangle, file.ComputeGrid.NecessaryInfoEasyMesh, file.ComputeGrid.NecessaryInfoFileFort));
         Assert.Null(this.Read("CGRID UNSTRUCTURED CIRCLE MDC=36", "READGRID UNSTRUCTURED ADCIRC").ComputeGrid.NecessaryInfoFileFort);
+
+        // A command continued with an underscore.
+        Assert.Equal("270", this.Read("WIND 10 _", "270").ForcedWindDirection);
     }
 
     [Fact]
@@ -94,7 +97,6 @@ public sealed class ProjectFileTests : IDisposable
 
         Assert.Equal(
             [
-                "$ READINP BOTTOM FAC=1 'INPUTS/BATHY.BOT' IDLA=3 NHEDF=0 FREE",
                 "INPGRID BOTTOM REGULAR XPINP=0 YPINP=0 ALPINP=0 MXINP=1 MYINP=1 DXINP=10 DYINP=10",
                 "READINP BOTTOM FAC=1 'INPUTS/BATHY.BOT' IDLA=3 NHEDF=0 FREE",
                 "INPGRID WLEV REG XPINP=-1 YPINP=-2 ALPINP=0 MXINP=1 MYINP=1 DXINP=12 DYINP=12 NONSTAT TBEGINP=20260102.030000 &",
