@@ -39,6 +39,9 @@ public sealed class ProjectFileTests : IDisposable
         var table = "TABLE 'NEST POINTS' HEADER 'OUTPUTS/NEST TABLE.TAB' XP YP DEP HS HSWELL DIR PDIR TDIR TM01 RTP TM02 FSPR DSPR VEL WIND OUTPUT";
         this.Read(table, "COMPUTE NONSTAT TBEGC=20260102.000000 DELTC=10 MIN TENDC=20260102.120000").Save();
         Assert.Equal(table, string.Concat(File.ReadAllLines(this.InputPath).SkipLast(1).Select(l => l.TrimEnd('&'))).Trim());
+
+        // A command continued with an underscore.
+        Assert.Equal("270", this.Read("WIND 10 _", "270").ForcedWindDirection);
     }
 
     [Fact]
@@ -49,9 +52,6 @@ public sealed class ProjectFileTests : IDisposable
         Assert.Equal(("10", "270"), (file.ForcedWindVelocity, file.ForcedWindDirection));
         Assert.Equal(("INPUTS/MESH", null, null), (file.ComputeGrid.NecessaryInfoTriangle, file.ComputeGrid.NecessaryInfoEasyMesh, file.ComputeGrid.NecessaryInfoFileFort));
         Assert.Null(this.Read("CGRID UNSTRUCTURED CIRCLE MDC=36", "READGRID UNSTRUCTURED ADCIRC").ComputeGrid.NecessaryInfoFileFort);
-
-        // A command continued with an underscore.
-        Assert.Equal("270", this.Read("WIND 10 _", "270").ForcedWindDirection);
     }
 
     [Fact]
